@@ -10,7 +10,7 @@ namespace RhinoRoboDKgh
     /// <summary>
     /// Class definition of the plugin
     /// </summary>
-    public class RhinoRoboDKgh : GH_AssemblyInfo
+    public class RhinoRoboDKghInfo : GH_AssemblyInfo
     {
         /// <summary>
         /// Plugin name (string)

@@ -6,7 +6,7 @@ using Rhino.Geometry;
 
 using Mat = System.Double[,];
 
-namespace ToolsAltaVo
+namespace ToolsRoboDK
 {
     /// <summary>
     /// Adapts Grasshopper point and vector trees to the plain nested lists used by

@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 
-namespace ToolsAltaVo
+namespace ToolsRoboDK
 {
     /// <summary>
     /// Plug-in settings held as public fields, persisted both to a per-user INI file and to the

@@ -1,0 +1,11 @@
+(Sample G-code: a 5-axis finishing pass)
+G21 G90 G17
+T1 M6
+G0 X0 Y0 Z50
+G1 Z5 F500
+X20 Y0 A10
+X40 Y10 A20
+G2 X60 Y30 I10 J10
+G1 X80 Y30 B15
+G0 Z50
+M30
