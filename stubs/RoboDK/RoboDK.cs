@@ -53,11 +53,10 @@ namespace RoboDk.API
     {
         string Name();
         void SetName(string name);
-        ItemType GetItemType();
         void Delete();
         void SetPoseFrame(IItem frame);
         void SetPoseTool(IItem tool);
-        IItem SetMachiningParameters(string ncfile = "", IItem partObj = null, string options = "");
+        IItem SetMachiningParameters(string ncfile = "", IItem partObj = null);
         UpdateResult Update(CollisionCheckOptions collisionCheck = CollisionCheckOptions.CollisionCheckOff);
         void SetRunType(ProgramExecutionType type);
         int RunProgram();
@@ -72,14 +71,12 @@ namespace RoboDk.API
         public readonly ItemType Type;
         public readonly List<Mat> Curves = new List<Mat>(), Points = new List<Mat>();
         public IItem Robot, Frame, Tool, Part, Program, Project;
-        public string NcFile;
         public int Targets;
         ProgramExecutionType runType;
 
         internal Item(RoboDK rdk, ItemType type, string name) { this.rdk = rdk; Type = type; this.name = name; }
 
         public string Name() => name;
-        public ItemType GetItemType() => Type;
 
         public void SetName(string newName)
         {
@@ -108,11 +105,10 @@ namespace RoboDk.API
 
         /// <summary>Loads an NC file (its motion blocks become the targets) or follows an object's paths,
         /// and returns the project's program, made on the first call.</summary>
-        public IItem SetMachiningParameters(string ncfile = "", IItem partObj = null, string options = "")
+        public IItem SetMachiningParameters(string ncfile = "", IItem partObj = null)
         {
             if (!string.IsNullOrEmpty(ncfile))
             {
-                NcFile = ncfile;
                 Targets = CountMotionBlocks(File.ReadAllLines(ncfile));
                 rdk.Log($"{Type} {name} loads {Path.GetFileName(ncfile)}: {Targets} targets");
             }
