@@ -199,8 +199,8 @@ namespace ToolsRoboDK
             IItem part = null;
             if (list_mat != null)
             {
-                IItem part_old = rdk.GetItemByName(opts.NameObject, ItemType.Object);
-                if (opts.ObjectOverride && part_old != null)
+                IItem part_old = opts.ObjectOverride ? rdk.GetItemByName(opts.NameObject, ItemType.Object) : null;
+                if (part_old != null)
                 {
                     part_old.Delete();
                 }

@@ -97,18 +97,17 @@ namespace Grasshopper.Kernel
         /// <summary>Clears the outputs; with recompute, solves again on the inputs held.</summary>
         public void ExpireSolution(bool recompute)
         {
-            foreach (GH_Param output in Outputs)
-                output.Branches.Clear();
             if (recompute)
                 Solve();
+            else
+                Outputs.ForEach(output => output.Branches.Clear());
         }
 
         /// <summary>Solves once on the inputs held: messages and outputs are made anew.</summary>
         public void Solve()
         {
             RuntimeMessages.Clear();
-            foreach (GH_Param output in Outputs)
-                output.Branches.Clear();
+            Outputs.ForEach(output => output.Branches.Clear());
             SolveInstance(new DataAccess(this));
         }
 
