@@ -62,7 +62,7 @@ static class Program
         {
             if (component.Inputs.Any(p => p.Name == "File"))
             {
-                Feed(component, "File", words[1]);
+                Feed(component, "File", new[] { words[1] });
             }
             else
             {
@@ -71,7 +71,7 @@ static class Program
         }
         if (words.Count > 2)
         {
-            Feed(component, "Name", words[2]);
+            Feed(component, "Name", new[] { words[2] });
         }
 
         component.Solve();
@@ -90,51 +90,35 @@ static class Program
         return 0;
     }
 
-    /// <summary>Adds an item to the first branch of the input, or, with a branch given, a whole branch.</summary>
-    static void Feed(GH_Component component, string input, object item, List<object> branch = null)
-    {
-        GH_Param param = component.Inputs.FirstOrDefault(p => p.Name == input);
-        if (param == null)
-        {
-            return;
-        }
-        if (branch != null)
-        {
-            param.Branches.Add(branch);
-            return;
-        }
-        if (param.Branches.Count == 0)
-        {
-            param.Branches.Add(new List<object>());
-        }
-        param.Branches[0].Add(item);
-    }
+    /// <summary>Adds a branch of items to the input of that name, where the component has it.</summary>
+    static void Feed(GH_Component component, string input, IEnumerable<object> branch)
+        => component.Inputs.FirstOrDefault(p => p.Name == input)?.Branches.Add(branch.ToList());
 
     static void Feed_Model(GH_Component component, string path)
     {
         File3dm model = File3dm.Read(path) ?? throw new FileNotFoundException("Not a Rhino model: " + path);
+        List<object> curves = new List<object>(), surfaces = new List<object>();
         foreach (File3dmObject obj in model.Objects)
         {
             switch (obj.Geometry)
             {
                 case PointCloud cloud:
-                    Feed(component, "Points", null, cloud.GetPoints().Cast<object>().ToList());
-                    Feed(component, "Normals", null, cloud.ContainsNormals ? cloud.GetNormals().Cast<object>().ToList() : new List<object>());
+                    Feed(component, "Points", cloud.GetPoints().Cast<object>());
+                    Feed(component, "Normals", cloud.ContainsNormals ? cloud.GetNormals().Cast<object>() : new object[0]);
                     break;
                 case Curve curve:
-                    Feed(component, "Curve", curve);
+                    curves.Add(curve);
                     break;
                 case Surface surface:
-                    Feed(component, "Surface", surface);
+                    surfaces.Add(surface);
                     break;
                 case Brep brep:
-                    foreach (BrepFace face in brep.Faces)
-                    {
-                        Feed(component, "Surface", face);
-                    }
+                    surfaces.AddRange(brep.Faces);
                     break;
             }
         }
+        Feed(component, "Curve", curves);
+        Feed(component, "Surface", surfaces);
     }
 
     static void Print(GH_Component component)
