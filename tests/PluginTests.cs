@@ -51,7 +51,7 @@ public class PluginTests
     }
 
     [Fact]
-    public void ReadWithAKeyMissingKeepsTheFieldsAfterIt()
+    public void ReadWithAKeyMissingStillReadsTheFieldsAfterIt()
     {
         GH_Chunk chunk = new GH_Chunk();
         chunk.SetInt64("Type", (long)CompType.FROM_POINTS);
@@ -63,7 +63,7 @@ public class PluginTests
 
         OptionsGH read = Host.Options(component);
         Assert.Equal(20600, read.RDK_COM);
-        Assert.Equal("", read.NameRobot);
+        Assert.Equal("UR10", read.NameRobot);
         Assert.True(read.RDK_RhinoDefaults);
     }
 }

@@ -349,32 +349,31 @@ namespace ToolsRoboDK
         }
         public void Get_GH_Reader(GH_IO.Serialization.GH_IReader reader)
         {
-            // Fields are read in sequence, so a missing key leaves everything read before it
-            // updated and everything after it at its previous value. The exception is swallowed.
+            // A key that an older document lacks keeps its current value; the others are still read.
             try
             {
-                Type = (CompType)reader.GetInt64("Type");
-                AdditionalInputs = reader.GetInt64("AdditionalInputs");
-                RDK_COM = reader.GetInt32("RDK_COM");
-                RDK_ARGS = reader.GetString("RDK_ARGS");
-                RDK_RhinoDefaults = reader.GetBoolean("RDK_RhinoDefaults");
-                NameObject = reader.GetString("NameObject");
+                if (reader.ItemExists("Type")) Type = (CompType)reader.GetInt64("Type");
+                if (reader.ItemExists("AdditionalInputs")) AdditionalInputs = reader.GetInt64("AdditionalInputs");
+                if (reader.ItemExists("RDK_COM")) RDK_COM = reader.GetInt32("RDK_COM");
+                if (reader.ItemExists("RDK_ARGS")) RDK_ARGS = reader.GetString("RDK_ARGS");
+                if (reader.ItemExists("RDK_RhinoDefaults")) RDK_RhinoDefaults = reader.GetBoolean("RDK_RhinoDefaults");
+                if (reader.ItemExists("NameObject")) NameObject = reader.GetString("NameObject");
 
-                NameRDK = reader.GetString("NameRDK");
-                NameRobot = reader.GetString("NameRobot");
-                NameRef = reader.GetString("NameRef");
-                NameTool = reader.GetString("NameTool");
-                NameProgram = reader.GetString("NameProgram");
+                if (reader.ItemExists("NameRDK")) NameRDK = reader.GetString("NameRDK");
+                if (reader.ItemExists("NameRobot")) NameRobot = reader.GetString("NameRobot");
+                if (reader.ItemExists("NameRef")) NameRef = reader.GetString("NameRef");
+                if (reader.ItemExists("NameTool")) NameTool = reader.GetString("NameTool");
+                if (reader.ItemExists("NameProgram")) NameProgram = reader.GetString("NameProgram");
 
-                InvertNormals = reader.GetBoolean("InvertNormals");
-                CurveZigZag = reader.GetBoolean("CurveZigZag");
-                Scale = reader.GetDouble("Scale");
-                CreatePoints = reader.GetBoolean("CreatePoints");
-                CheckCollisions = reader.GetBoolean("CheckCollisions");
-                UpdateLevel = (StatusUpdate)reader.GetInt32("UpdateLevel");
+                if (reader.ItemExists("InvertNormals")) InvertNormals = reader.GetBoolean("InvertNormals");
+                if (reader.ItemExists("CurveZigZag")) CurveZigZag = reader.GetBoolean("CurveZigZag");
+                if (reader.ItemExists("Scale")) Scale = reader.GetDouble("Scale");
+                if (reader.ItemExists("CreatePoints")) CreatePoints = reader.GetBoolean("CreatePoints");
+                if (reader.ItemExists("CheckCollisions")) CheckCollisions = reader.GetBoolean("CheckCollisions");
+                if (reader.ItemExists("UpdateLevel")) UpdateLevel = (StatusUpdate)reader.GetInt32("UpdateLevel");
 
-                ToleranceMM = reader.GetDouble("ToleranceMM");
-                ToleranceDEG = reader.GetDouble("ToleranceDEG");
+                if (reader.ItemExists("ToleranceMM")) ToleranceMM = reader.GetDouble("ToleranceMM");
+                if (reader.ItemExists("ToleranceDEG")) ToleranceDEG = reader.GetDouble("ToleranceDEG");
             }
             catch
             {

@@ -24,6 +24,7 @@ namespace GH_IO.Serialization
         double GetDouble(string key);
         bool GetBoolean(string key);
         string GetString(string key);
+        bool ItemExists(string key);
     }
 
     /// <summary>A Get* of a key that was never written throws, as Grasshopper's reader does.</summary>
@@ -42,6 +43,7 @@ namespace GH_IO.Serialization
         public double GetDouble(string key) => (double)items[key];
         public bool GetBoolean(string key) => (bool)items[key];
         public string GetString(string key) => (string)items[key];
+        public bool ItemExists(string key) => items.ContainsKey(key);
 
         public void Save(string path)
             => File.WriteAllLines(path, items.Select(item => item.Key + " " + item.Value.GetType().Name + " "
