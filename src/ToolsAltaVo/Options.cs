@@ -11,7 +11,7 @@ namespace ToolsRoboDK
     /// </summary>
     public class Options
     {
-        public long AdditionalInputs = (Int64)0;
+        public long AdditionalInputs = 0;
 
         //Component type
         public CompType Type = CompType.UNSET;
