@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 
-using Mat = System.Double[,];
-
 namespace RhinoRoboDKgh
 {
     /// <summary>
